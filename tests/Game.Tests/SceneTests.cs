@@ -341,6 +341,13 @@ public class SceneTests
         List<BaseLevel> track = Track();
         Assert.True(track.Count > 5);
         Assert.All(track.Skip(1).Take(3), piece => Assert.False(piece.RandomGameObjects));
+
+        // A fixed piece's moving obstacle runs at the runner once it is within Moving * BlockStep.
+        Transform cart = track[1].GetComponentsInChildren<LooseBlock>()[0].transform;
+        StepUntil(() => cart.position.z < 5);
+        float z = cart.position.z;
+        Host.Step();
+        Assert.Equal(z - 2 * gen.Speed.z, cart.position.z, 4);
     }
 
     [Fact]
@@ -404,8 +411,10 @@ public class SceneTests
         Load();
         LooseBlock barrier = Put(loose[0], 0, 3).GetComponent<LooseBlock>();
         Host.Step(40);
+        Animation body = GameObject.FindGameObjectWithTag("Player").GetComponent<Animation>();
+        int played = body.played.Count;
         runner.MayBeLoose(barrier, "again");
-        Assert.Equal(2, runner.currentPenalty);
+        Assert.Equal((2, played), (runner.currentPenalty, body.played.Count));
     }
 
     [Fact]
