@@ -87,6 +87,7 @@ static class Program
             line += FormattableString.Invariant($" distance={r.Distance:F1} score={r.Score} bullets={r.Bullets} penalty={r.currentPenalty} lane={r.CRoad} y={r.transform.position.y:F2} ground={r.OnGround} rolling={r.IsRolling}")
                 + $" world-forward={world.forward} father-z={r.FatherObject.transform.localPosition.z:F1} music={r.GetComponent<AudioSource>().clip?.name} paused={Constants.GamePaused()} physics={r.PhysicsActive}";
         }
+        else return;
         Console.WriteLine(line);
     }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
-    public enum KeyCode { None, Space, A, D, S, W, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { Space, A, D, S, W, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     public static class Input
     {
