@@ -142,7 +142,7 @@ public static class Scenes
         root.AddComponent<AudioVolume>();
         GameObject body = Make("Body", root.transform, "Player");
         body.AddComponent<Animation>();
-        Make("Boots", body.transform, "Boots").AddComponent<SkinnedMeshRenderer>();
+        Make("Boots", body.transform, "Boots").AddComponent<SkinnedMeshRenderer>().material = new Material { name = "blank" };
         runner.FatherObject = Make("Father", root.transform, z: 6).AddComponent<Father>();
         Make("Splash", null, "splash");
 

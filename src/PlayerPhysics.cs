@@ -1225,6 +1225,7 @@ public class PlayerPhysics : MonoBehaviour
         DistanceText.text = ((int)Distance).ToString();
 
         _gen.Speed = a;
+        Speed = a.z / Time.deltaTime;
         // The Z component is cleared after handing it to the generator, so the runner's own Z
         // never drifts and the ground and obstacle rays stay centred on a fixed Z.
         a.z = 0;

@@ -300,6 +300,10 @@ public class SceneTests
         Load();
         boots = GameObject.FindGameObjectWithTag("Boots").GetComponent<SkinnedMeshRenderer>();
         Assert.Equal(runner.redBoots, boots.material);
+        PlayerPrefs.SetString("BOUGHT_BOOTS", "PINK");
+        Load();
+        boots = GameObject.FindGameObjectWithTag("Boots").GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal("blank", boots.material.name);
     }
 
     [Fact]
@@ -324,7 +328,7 @@ public class SceneTests
         Scenes.DebugWindow = true;
         Load();
         Host.Step();
-        Assert.Equal(new[] { "", "Height: 1", "Length: 5", "distanceToRight: 5", "distanceToLeft: 5", "Penalty: 0 (0)", "Speed: 0 m/s",
+        Assert.Equal(new[] { "", "Height: 1", "Length: 5", "distanceToRight: 5", "distanceToLeft: 5", "Penalty: 0 (0)", "Speed: 5 m/s",
             "IsRolling: False(0)", "OnGround: True", "PhysicsActive: True", "Level base  F0" }, GUI.lines);
     }
 
