@@ -574,6 +574,8 @@ public class LevelGenerator : MonoBehaviour
 
 				_spawnedObjectsBlocks.RemoveAt (i);
 
+				i--;
+
 			} 
 
 			else 
@@ -615,6 +617,8 @@ public class LevelGenerator : MonoBehaviour
 				{
 
 					spires.RemoveAt (i);
+
+					i--;
 
 				}
 
@@ -951,7 +955,7 @@ public class LevelGenerator : MonoBehaviour
 
 
 
-		if (currentGameLevel().WorldBlocks.Length > 0)
+		if (gameLevel (levelTag).WorldBlocks.Length > 0)
 
 		{
 
@@ -959,7 +963,7 @@ public class LevelGenerator : MonoBehaviour
 
 			{
 
-				newBlock = currentGameLevel().WorldBlocks[UnityEngine.Random.Range(0, currentGameLevel().WorldBlocks.Length)];
+				newBlock = gameLevel (levelTag).WorldBlocks[UnityEngine.Random.Range(0, gameLevel (levelTag).WorldBlocks.Length)];
 
 				GameObject gm = Instantiate (newBlock, 
 
@@ -981,7 +985,7 @@ public class LevelGenerator : MonoBehaviour
 
 			{
 
-				newBlock = currentGameLevel().WorldBlocks[UnityEngine.Random.Range(0, currentGameLevel().WorldBlocks.Length)];
+				newBlock = gameLevel (levelTag).WorldBlocks[UnityEngine.Random.Range(0, gameLevel (levelTag).WorldBlocks.Length)];
 
 				GameObject gm = Instantiate (newBlock, 
 

@@ -319,6 +319,11 @@ public class PlayerPhysics : MonoBehaviour
 
     public void Loose(string reason)
     {
+        // A run is lost once: a second call in the same frame would finish the game twice.
+        if (!PhysicsActive)
+        {
+            return;
+        }
         PhysicsActive = false;
         turnLeftButton.SetActive(false);
         turnRightButton.SetActive(false);
@@ -560,7 +565,7 @@ public class PlayerPhysics : MonoBehaviour
             forward = distance;
         }
 
-        v1.x = transform.position.x - XWidth / 2f;
+        v1.x = transform.position.x + XWidth / 2f;
         if (Physics.Raycast(v1, v2, out _hit, distance, mask))
         {
             if ((_hit.collider.tag == tag) && (_hit.distance < forward))
@@ -1060,7 +1065,7 @@ public class PlayerPhysics : MonoBehaviour
         // Snaps the body so its origin sits exactly BaseHeight above the ground hit. The check
         // adds the current vertical force, so a fall that would pass through the ground this frame
         // is caught one frame early.
-        if (_distanceToGround - _force.y < BaseHeight)
+        if (_distanceToGround + _force.y < BaseHeight)
         {
             transform.position = new Vector3(transform.position.x,
                 transform.position.y - (_distanceToGround - BaseHeight),

@@ -21,7 +21,9 @@ public class SplashImage : BaseImage {
 	}
 	
 	public override float play() {
-		go.SetActive( true);
+		if(go) {
+			go.SetActive( true);
+		}
 		if(m_image) {
 			m_image.enabled = true;
 		}
