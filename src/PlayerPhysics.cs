@@ -311,8 +311,7 @@ public class PlayerPhysics : MonoBehaviour
 
             if (thr)
             {
-                Vector3 tf = new Vector3(30.0f, 10f, 20f);
-                thr.Throw(tf);
+                thr.Throw(new Vector3(30.0f, 10f, 20f));
             }
         }
     }
@@ -1213,13 +1212,11 @@ public class PlayerPhysics : MonoBehaviour
                 // While the level is not rotating, the crossing block's X position times the frame
                 // time is added as a sideways drift, so a block off the centre line pulls the
                 // runner toward it.
-                var tf = currentBlock.transform.position.x * Time.deltaTime;
-                a.x += tf;
+                a.x += currentBlock.transform.position.x * Time.deltaTime;
             }
             else if (currentDirection == PlayerDirection.FrontX || currentDirection == PlayerDirection.BackwardX)
             {
-                var tf = currentBlock.transform.position.x * Time.deltaTime;
-                a.x += tf;
+                a.x += currentBlock.transform.position.x * Time.deltaTime;
             }
         }
 
