@@ -326,7 +326,7 @@ public class LevelGenerator : MonoBehaviour
 			// rotationAngle degrees are applied in total before the rotation is snapped.
 			float t = Time.deltaTime * wind * 10f;
 
-			WorldRoot.transform.RotateAround (this.WorldRoot.transform.position, new Vector3(0, 1, 0), this.rotationAngle * t);
+			WorldRoot.transform.RotateAround (this.WorldRoot.transform.position, Vector3.up, this.rotationAngle * t);
 
 			this.rotationTime -= t;
 
@@ -846,7 +846,7 @@ public class LevelGenerator : MonoBehaviour
 
 		{
 
-			place = new Vector3(0, 0, 0);
+			place = Vector3.zero;
 
 			rot = new Quaternion();
 
@@ -1417,7 +1417,7 @@ public class LevelGenerator : MonoBehaviour
 
 								var s = newLoose.GetComponent<LooseBlock>().RandomScale;
 
-								if (rotate != 0) newObject.transform.RotateAround(newObject.transform.position, new Vector3 (0, 1, 0),
+								if (rotate != 0) newObject.transform.RotateAround(newObject.transform.position, Vector3.up,
 
 									UnityEngine.Random.Range(-rotate, +rotate));
 

@@ -60,15 +60,15 @@ public class ResultsMenuAnimation : MonoBehaviour {
 
 		// Scale is set to zero before the delayed tween so the icon stays hidden during the delay
 		// instead of showing at full size.
-		Coin.transform.localScale = new Vector3 (0, 0);
+		Coin.transform.localScale = Vector3.zero;
 		LeanTween.scale (Coin, new Vector3 (1.0f, 1.0f), d_step2).setFrom (0.0f).setDelay (d_step).setEase(LeanTweenType.easeOutElastic);
 		
-		Flag.transform.localScale = new Vector3 (0, 0);
+		Flag.transform.localScale = Vector3.zero;
 		// Items are staggered by 0.2 s: the coin starts at 1.0 s, the flag at 1.2 s and the cup at
 		// 1.4 s.
 		LeanTween.scale (Flag, new Vector3 (1.0f, 1.0f), d_step2).setFrom (0.0f).setDelay (d_step+0.2f).setEase(LeanTweenType.easeOutElastic);
 
-		Cup.transform.localScale = new Vector3 (0, 0);
+		Cup.transform.localScale = Vector3.zero;
 		LeanTween.scale (Cup, new Vector3 (1.0f, 1.0f), d_step2).setFrom (0.0f).setDelay (d_step+0.4f).setEase(LeanTweenType.easeOutElastic);
 
 		curPos = CoinText.transform.position;
