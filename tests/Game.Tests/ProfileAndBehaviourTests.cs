@@ -1,4 +1,4 @@
-// Tests of the jobs that need no runner scene (profile, small behaviours) and of the rules that
+// Tests of what needs no runner scene (profile, small behaviours) and of the rules that
 // the game's added classes carry: pause flag, max level, sign-in, game over's coins.
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Tests of the jobs that run in a scene, on the example's scene builders and the stand-in's frame
+// Tests of what the game does in a scene, on the example's scene builders and the stand-in's frame
 // loop, then of the rules they rest on.
 using System;
 using System.Collections.Generic;
